@@ -106,6 +106,22 @@ public class RagdollWithBow : BaseRagdoll
         if (isEnemy) {
             return;
         }
+
+        if (Input.GetMouseButtonDown(0))
+        {
+            TouchBegan(Input.mousePosition, true);
+            TrySendMultiplayerData();
+        }
+        else if (Input.GetMouseButton(0))
+        {
+            TouchMoved(Input.mousePosition, true);
+            TrySendMultiplayerData();
+        }
+        else if (Input.GetMouseButtonUp(0))
+        {
+            TouchEnded(Input.mousePosition, true);
+            TrySendMultiplayerData();
+        }
     }
 
     public void TrySendMultiplayerData()

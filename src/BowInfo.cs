@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[System.Serializable]
+public class BowInfo
+{
+    public string name;
+    public Sprite bow;
+    public Color colorTeteva;
+}

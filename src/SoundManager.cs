@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class SoundManager : MonoBehaviour
+{
+    public static SoundManager instance;
+    public bool isSound = true;
+
+    private void Awake()
+    {
+        instance = this;
+    }
+}
