@@ -30,7 +30,6 @@ public class MultiplayerController : MonoBehaviour, IMatchListener
     public void Leave()
     {
         MatchService.Leave(this);
-        isStartMultiplayerMatch = false;
     }
 
     public void OnRoomConnected()

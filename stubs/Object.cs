@@ -289,6 +289,8 @@ namespace UnityEngine
             Time.time = 0.0f;
             Time.timeScale = 1.0f;
             PlayerPrefs.values.Clear();
+            Input.mouseHeld = false;
+            Input.EndFrame();
         }
 
         public static void Step(float dt)
