@@ -16,20 +16,19 @@ namespace UnityEngine
         public Vector2 velocity;
         public float angularVelocity;
         public float gravityScale = 1.0f;
-        public float mass = 1.0f;
         public bool isKinematic;
         public CollisionDetectionMode2D collisionDetectionMode;
         public RigidbodyInterpolation2D interpolation;
         internal bool awake = true;
 
         /// <summary>
-        /// A force acts for one physics step of 0.02 seconds.
+        /// A force acts for one physics step of 0.02 seconds on a body of unit mass.
         /// </summary>
         public void AddForce(Vector2 force)
         {
             if (!isKinematic)
             {
-                velocity += force * (0.02f / mass);
+                velocity += force * 0.02f;
             }
         }
 
