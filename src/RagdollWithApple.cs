@@ -25,7 +25,7 @@ public class RagdollWithApple : BaseRagdoll
     {
         Debug.Log("RagdollWithApple ContactWithArrow = " + arrow.IsConnect());
         if (isDead) return;
-        if (SoundManager.instance.isSound)
+        if (SoundManager.instance && SoundManager.instance.isSound)
         {
             GetComponent<AudioSource>().PlayOneShot(soundDamage2);
         }

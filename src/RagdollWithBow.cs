@@ -441,8 +441,7 @@ public class RagdollWithBow : BaseRagdoll
             Rigidbody2D _rigidbody = bowBody.AddComponent<Rigidbody2D>();
             _rigidbody.collisionDetectionMode = CollisionDetectionMode2D.Continuous;
             _rigidbody.interpolation = RigidbodyInterpolation2D.Interpolate;
-            _rigidbody.AddForce(force1);
-            _rigidbody.AddForce(force2 * Random.Range(0.7f, 1.3f));
+            _rigidbody.AddForce(force1 * Random.Range(0.7f, 1.3f));
             _rigidbody.angularVelocity = Random.Range(-10.0f, 10.0f);
         }
 
@@ -543,7 +542,7 @@ public class RagdollWithBow : BaseRagdoll
             // Set first so that further arrow hits on this body return at the top of the method.
             isDead = true;
 
-            if (SoundManager.instance.isSound)
+            if (SoundManager.instance && SoundManager.instance.isSound)
             {
                 GetComponent<AudioSource>().PlayOneShot(soundDamage2);
             }
@@ -555,7 +554,7 @@ public class RagdollWithBow : BaseRagdoll
                 RefreshTouchCircles();
             }
 
-            if (MultiplayerController.instance && MultiplayerController.instance.isStartMultiplayerMatch && menuInGame)
+            if (isEnemy && MultiplayerController.instance && MultiplayerController.instance.isStartMultiplayerMatch && menuInGame)
             {
                 menuInGame.GameOver(isEnemy);
             }
@@ -595,7 +594,7 @@ public class RagdollWithBow : BaseRagdoll
         }
         else
         {
-            if (SoundManager.instance.isSound)
+            if (SoundManager.instance && SoundManager.instance.isSound)
             {
                 GetComponent<AudioSource>().PlayOneShot(soundDamage1);
             }

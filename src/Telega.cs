@@ -70,9 +70,14 @@ public class Telega : MonoBehaviour {
 
     public void MoveRight()
     {
-        // Unlike MoveLeft, a request here while moving or at step 10 still calls EndMove, so the
-        // apple manager is notified at once.
-        if (isMoving || (iterationMove >= 10))
+        // Requests made while moving are dropped, as in MoveLeft; one at step 10 still calls
+        // EndMove, so the apple manager is notified at once.
+        if (isMoving)
+        {
+            return;
+        }
+
+        if (iterationMove >= 10)
         {
             EndMove();
             return;

@@ -83,7 +83,10 @@ public class GameTests
     {
         Example.Start("Play");
         RagdollWithBow enemy = Enemy();
+        // A scene without a sound manager: the hits still count.
+        SoundManager.instance = null;
         Run("down 300 150", "up 125 150", "hit Enemy/golova", "down 300 150", "up 125 150", "hit Enemy/golova");
+        Assert.True(enemy.isDead);
         Assert.All(enemy.gameObject.GetComponentsInChildren<Transform>(), t => Assert.Equal(LayerMask.NameToLayer("IgnoreAllExceptGround"), t.gameObject.layer));
         Run("wait 4.9");
         Assert.True(enemy);
@@ -102,7 +105,9 @@ public class GameTests
         Run("key D", "wait 1");
         Assert.False(apple);
         Assert.Equal(target.spawnerApple.position, Example.Named("Apple").transform.position);
+        Assert.Contains("cart=6", Run("key D", "wait 0.5", "key D", "wait 0.5"));
 
+        SoundManager.instance = null;
         Shoot();
         Assert.Contains("result=win", Run("hit Target/telo"));
         Assert.False(Example.Named("Target/golova").GetComponent<Rigidbody2D>().isKinematic);
