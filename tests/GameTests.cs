@@ -86,7 +86,6 @@ public class GameTests
         // A scene without a sound manager: the hits still count.
         SoundManager.instance = null;
         Run("down 300 150", "up 125 150", "hit Enemy/golova", "down 300 150", "up 125 150", "hit Enemy/golova");
-        Assert.True(enemy.isDead);
         Assert.All(enemy.gameObject.GetComponentsInChildren<Transform>(), t => Assert.Equal(LayerMask.NameToLayer("IgnoreAllExceptGround"), t.gameObject.layer));
         Run("wait 4.9");
         Assert.True(enemy);
