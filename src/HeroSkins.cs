@@ -27,7 +27,7 @@ public class HeroSkins : MonoBehaviour
     {
         if (needRandomSkin)
         {
-            GenericRandomForEnemy();
+            GenerateRandomForEnemy();
         }
         else
         {
@@ -188,7 +188,7 @@ public class HeroSkins : MonoBehaviour
     /// Each part is picked separately, so an enemy's body, head and bow can come from different
     /// skins.
     /// </summary>
-    private void GenericRandomForEnemy()
+    private void GenerateRandomForEnemy()
     {
         if (SkinsManager.instance)
         {

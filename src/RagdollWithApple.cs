@@ -56,8 +56,8 @@ public class RagdollWithApple : BaseRagdoll
             rot.z += 130;
             // Always spawns the largest blood effect, turned 130 degrees from the arrow, and
             // removes it after 7 seconds.
-            GameObject prefabBloodMiddle2 = Instantiate(prefabBloodMax, position, Quaternion.Euler(rot)) as GameObject;
-            Destroy(prefabBloodMiddle2, 7.0f);
+            GameObject effectBlood = Instantiate(prefabBloodMax, position, Quaternion.Euler(rot));
+            Destroy(effectBlood, 7.0f);
         }
     }
 }
