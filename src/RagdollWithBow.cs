@@ -326,7 +326,7 @@ public class RagdollWithBow : BaseRagdoll
         // Facing right, the aim is clamped to within 60 degrees of horizontal. Facing left, only
         // drags within 60 degrees of ±180 are accepted, except for enemies. Any other drag keeps
         // the previous aim and length.
-        if (base.transform.localScale.x > 0)
+        if (transform.localScale.x > 0)
         {
             angle = Mathf.Clamp(angle, -60, +60);
             aimObject.transform.eulerAngles = new Vector3(0, 0, angle);
@@ -385,7 +385,7 @@ public class RagdollWithBow : BaseRagdoll
         {
             if (ac.animationClips[i].name == "AimingWithBow")
             {
-                ac.animationClips[i].SampleAnimation(base.gameObject, time);
+                ac.animationClips[i].SampleAnimation(gameObject, time);
             }
         }
     }
@@ -403,20 +403,20 @@ public class RagdollWithBow : BaseRagdoll
         }
 
         isReloading = true;
-        base.Invoke("EndReloading", reloadDuration);
+        Invoke("EndReloading", reloadDuration);
 
         GameObject obj = Instantiate(arrowPrefab, Vector3.zero, Quaternion.identity);
         obj.transform.position = transformForArrow.position;
         obj.transform.rotation = transformForArrow.rotation;
         // Scale follows the archer's y scale, so an archer flipped on x still fires an arrow that
         // is not mirrored.
-        obj.transform.localScale = Vector3.one * base.gameObject.transform.localScale.y;
+        obj.transform.localScale = Vector3.one * gameObject.transform.localScale.y;
         if (isEnemy) {
             obj.layer = LayerMask.NameToLayer("EnemyArrow");
         }
 
         var rot = obj.transform.eulerAngles.z;
-		if (base.transform.localScale.x < 0)
+		if (transform.localScale.x < 0)
 		{
             // An archer facing left is mirrored, so the spawn point's rotation is turned by 180
             // degrees to point along the actual flight direction.
@@ -506,7 +506,7 @@ public class RagdollWithBow : BaseRagdoll
         {
             // Health-bar fill is current / max, for example 3 / 5 = 0.6. maxHealth must be
             // positive, or the ratio is not finite.
-            float needScaleX = (float)currentHealth / (float)maxHealth;
+            float needScaleX = (float)currentHealth / maxHealth;
             healthGreen.transform.localScale = new Vector3(needScaleX, healthGreen.transform.localScale.y, healthGreen.transform.localScale.z);
 
             if (healthViewObject && IsDead())
@@ -633,15 +633,15 @@ public class RagdollWithBow : BaseRagdoll
             GameObject effectBlood = null;
             if (isHead)
             {
-                effectBlood = Instantiate(prefabBloodMax, position, Quaternion.Euler(rot)) as GameObject;
+                effectBlood = Instantiate(prefabBloodMax, position, Quaternion.Euler(rot));
             }
             else if(IsDead())
             {
-                effectBlood = Instantiate(prefabBloodMiddle, position, Quaternion.Euler(rot)) as GameObject;
+                effectBlood = Instantiate(prefabBloodMiddle, position, Quaternion.Euler(rot));
             }
             else
             {
-                effectBlood = Instantiate(prefabBloodMin, position, Quaternion.Euler(rot)) as GameObject;
+                effectBlood = Instantiate(prefabBloodMin, position, Quaternion.Euler(rot));
             }
 
             if (effectBlood)
@@ -665,7 +665,7 @@ public class RagdollWithBow : BaseRagdoll
     /// </summary>
     public void ChangeChildrenPhysicLayer()
     {
-        ChangeChildrenPhysicLayer(base.gameObject, LayerMask.NameToLayer ("IgnoreAllExceptGround"));
+        ChangeChildrenPhysicLayer(gameObject, LayerMask.NameToLayer ("IgnoreAllExceptGround"));
         Destroy(gameObject, 5.0f);
     }
 
