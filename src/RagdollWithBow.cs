@@ -423,8 +423,8 @@ public class RagdollWithBow : BaseRagdoll
             rot -= 180;
 		}
 
-        // Converts degrees to radians. Speed is length * 1000, so a half draw launches at 500.
-        var rad = 0.017453292519943295f * rot;
+        // Speed is length * 1000, so a half draw launches at 500.
+        var rad = Mathf.Deg2Rad * rot;
         var abs_velocity = length*1000f;
         var vel = new Vector2(Mathf.Cos(rad) * abs_velocity, Mathf.Sin(rad) * abs_velocity);
         obj.GetComponent<Arrow>().Shoot(vel);
