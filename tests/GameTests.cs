@@ -43,7 +43,7 @@ public class GameTests
         Run("peer join", "wait 0.1");
     }
 
-    // The jobs
+    // What the game does, one test each
 
     [Fact]
     public void DragAimsAndReleaseShoots()
@@ -172,7 +172,7 @@ public class GameTests
         MatchService.Leave(Example.peer);
     }
 
-    // The rules the jobs rest on
+    // The rules those rest on
 
     [Fact]
     public void AimIsClampedAndTheDrawIsFullAtSixUnits()
